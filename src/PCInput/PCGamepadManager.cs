@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using Microsoft.DirectX.DirectInput;
+using System.Windows.Forms;
+
+namespace GravityWars.PCInput
+{
+    public static class PCGamepadManager
+    {
+        public static List<PCGamepad> Pads;
+
+        static PCGamepadManager()
+        {
+            Pads = new List<PCGamepad>();
+
+            RefreshPads();
+        }
+
+        public static void RefreshPads()
+        {
+            DeviceList devices = Manager.GetDevices(DeviceType.Joystick, EnumDevicesFlags.AttachedOnly);
+            Pads.Clear();
+            foreach (DeviceInstance device in devices)
+            {
+                Pads.Add(new PCGamepad(device.InstanceGuid));
+            }
+        }
+    }
+}
