@@ -150,7 +150,7 @@ namespace GravityWars
 			Vector2 irisOrigin = new Vector2(t.Width / 2, t.Height / 2);
 			Game.spriteBatch.Draw(t, Position, null, Color.White, 0, irisOrigin, new Vector2(irisScale, 1f), SpriteEffects.None, 1f);
 			t = GravityWarsGame.bossYellowIrisTexture;
-			Color c = new Color(255, 255, 255, yellowIrisAlpha);
+			Color c = new Color(255, 255, 255, (int)yellowIrisAlpha);
 			Game.spriteBatch.Draw(t, Position, null, c, 0, irisOrigin, new Vector2(irisScale, 1f), SpriteEffects.None, 1f);
 
 		}

@@ -4,11 +4,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using SerialBoxes;
 using Microsoft.DirectX.DirectInput;
-using Scoresheet;
-using System.Windows.Forms;
-using System.Media;
 
 namespace GravityWars
 {

@@ -71,7 +71,7 @@ namespace GravityWars
             for (int f = (game.floaters.Count - 1); f >= 0; f--)
             {
                 Floater collisionObject = game.floaters[f];
-                if ((collisionObject is Asteroid) || (collisionObject is SpaceRock) || (collisionObject is Planetoid) || (collisionObject is Mine) || (collisionObject is Gem) || (collisionObject is Debris))
+                if (collisionObject != this && ((collisionObject is Asteroid) || (collisionObject is SpaceRock) || (collisionObject is Planetoid) || (collisionObject is Mine) || (collisionObject is Gem) || (collisionObject is Debris)))
                 {
                     Vector2 collisionPoint = DetectCollision(collisionObject);
                     if (collisionPoint != GravityWarsGame.InvalidVector2)
@@ -80,9 +80,11 @@ namespace GravityWars
                         List<Deflection> deflections = new List<Deflection>();
                         foreach (Vector2 point in collisionPoints)
                         {
-                            deflections.Add(CollisionEngine.CalculateDeflection(point, collisionObject, this));
+                            Deflection d = CollisionEngine.CalculateDeflection(point, collisionObject, this);
+                            if (d != null) deflections.Add(d);
                         }
                         Deflection deflection = CollisionEngine.AverageDeflection(deflections);
+                        if (deflection.invalid) continue;
                         collisionObject.Momentum += deflection.obj1LinearDeflection;
                         collisionObject.Spin += deflection.obj1SpinChange;
                         Momentum += deflection.obj2LinearDeflection;

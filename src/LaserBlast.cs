@@ -158,7 +158,7 @@ namespace GravityWars
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(GravityWarsGame.laserGlowTexture, Position, null, new Color(_color.R, _color.G, _color.B, 150), Angle, new Vector2((float)(GravityWarsGame.laserGlowTexture.Width/2), (float)(GravityWarsGame.laserGlowTexture.Height/2)), Scale, SpriteEffects.None, 1.0f);
+            spriteBatch.Draw(GravityWarsGame.laserGlowTexture, Position, null, new Color((int)_color.R, _color.G, _color.B, 150), Angle, new Vector2((float)(GravityWarsGame.laserGlowTexture.Width/2), (float)(GravityWarsGame.laserGlowTexture.Height/2)), Scale, SpriteEffects.None, 1.0f);
             spriteBatch.Draw(Image, Position, null, _color, Angle, Origin, Scale, SpriteEffects.None, 1.0f);
         }
         #endregion

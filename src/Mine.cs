@@ -75,7 +75,7 @@ namespace GravityWars
             Matrix transformMatrix = Transform;
             Vector2 effectsPosition = Vector2.Transform(new Vector2(Image.Width / 2, Image.Height / 2), transformMatrix);
             Texture2D effectTexture = GravityWarsGame.roundParticleTexture;
-            spriteBatch.Draw(GravityWarsGame.roundParticleTexture,effectsPosition, null, new Color(255,0,0,_alpha),0, new Vector2(effectTexture.Width/2, effectTexture.Height / 2),.5f, SpriteEffects.None, 1);
+            spriteBatch.Draw(GravityWarsGame.roundParticleTexture,effectsPosition, null, new Color(255,0,0,(int)_alpha),0, new Vector2(effectTexture.Width/2, effectTexture.Height / 2),.5f, SpriteEffects.None, 1);
 
 
         }

@@ -18,7 +18,8 @@ namespace GravityWars
 		public static float AtmosphericFriction = 0.991F;
 		public static int MinimumEnergy = 200;
 
-		private List<Deflection> _collisions = new List<Deflection>();
+		internal List<Deflection> _collisions = new List<Deflection>();
+		private static object locker = new object();
 		protected bool _crashed = false;
 		protected List<ShipFlame> _flames = new List<ShipFlame>();
 		protected int _frameCount = 1;

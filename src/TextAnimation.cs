@@ -42,7 +42,7 @@ namespace GravityWars
                            
                             Color color,
                             float startScale,
-                            SoundEffect soundEffect)
+                            SoundEffect soundEffect = null)
         {
             this._type = type;
             this._text = text;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.DirectX.DirectInput;
-using System.Windows.Forms;
 
 namespace GravityWars.PCInput
 {
