@@ -775,6 +775,8 @@ namespace GravityWars
                     case GameState.playing: updatePlaying(); break;
                     case GameState.paused: updatePaused(); break;
                     case GameState.countIn:
+                        if (_stateFrames % (CountInFrames / 3) == 1)
+                            showBanner((3 - _stateFrames * 3 / CountInFrames).ToString(), Color.Orange);
                         if (_stateFrames >= CountInFrames) Status.State = GameState.playing;
                         break;
                     case GameState.levelUp:
@@ -1083,10 +1085,6 @@ namespace GravityWars
         {
             switch (Status.State)
             {
-                case GameState.countIn:
-                    int n = 3 - _stateFrames * 3 / CountInFrames;
-                    drawText(fontCoalition, n.ToString(), maxY / 2f - 40, Color.Orange);
-                    break;
                 case GameState.paused:
                     drawText(fontCoalition, "PAUSED", maxY / 2f - 40, Color.Orange);
                     drawText(fontCoalitionSmaller, "P to resume, Esc to quit", maxY / 2f + 40, Color.Orange);
@@ -1106,7 +1104,8 @@ namespace GravityWars
                     drawHelp();
                     break;
             }
-            if (_banner != null && (Status.State == GameState.levelUp || Status.State == GameState.gameOver))
+            if (_banner != null && (Status.State == GameState.countIn || Status.State == GameState.levelUp ||
+                Status.State == GameState.gameOver))
                 _banner.Draw(spriteBatch);
             if (_winBanner != null) _winBanner.Draw(spriteBatch);
         }

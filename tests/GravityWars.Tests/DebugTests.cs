@@ -6,15 +6,10 @@ using Xunit;
 namespace GravityWars.Tests
 {
     /// <summary>The duel test and the debug modes.</summary>
-    [Collection("game")]
-    public class DebugTests
+    public class DebugTests : GameTest
     {
-        readonly GameHost _host;
-
-        public DebugTests(GameHost host)
+        public DebugTests(GameHost host) : base(host)
         {
-            _host = host;
-            _host.Run(g => g.ReturnToMainMenu());
         }
 
         [Fact]

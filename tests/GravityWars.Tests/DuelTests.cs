@@ -4,15 +4,10 @@ using Xunit;
 namespace GravityWars.Tests
 {
     /// <summary>Two players on one keyboard.</summary>
-    [Collection("game")]
-    public class DuelTests
+    public class DuelTests : GameTest
     {
-        readonly GameHost _host;
-
-        public DuelTests(GameHost host)
+        public DuelTests(GameHost host) : base(host)
         {
-            _host = host;
-            _host.Run(g => g.ReturnToMainMenu());
         }
 
         [Fact]

@@ -71,6 +71,19 @@ namespace GravityWars.Tests
         }
     }
 
+    /// <summary>Each test starts from the main menu of the one game.</summary>
+    [Collection("game")]
+    public abstract class GameTest
+    {
+        protected readonly GameHost _host;
+
+        protected GameTest(GameHost host)
+        {
+            _host = host;
+            _host.Run(g => g.ReturnToMainMenu());
+        }
+    }
+
     [CollectionDefinition("game")]
     public class GameCollection : ICollectionFixture<GameHost>
     {

@@ -5,15 +5,10 @@ using Xunit;
 namespace GravityWars.Tests
 {
     /// <summary>The start, the one-player game of levels and the rules it rests on.</summary>
-    [Collection("game")]
-    public class GameTests
+    public class GameTests : GameTest
     {
-        readonly GameHost _host;
-
-        public GameTests(GameHost host)
+        public GameTests(GameHost host) : base(host)
         {
-            _host = host;
-            _host.Run(g => g.ReturnToMainMenu());
         }
 
         internal static void Pick(GravityWarsGame g, string item)
@@ -163,9 +158,18 @@ namespace GravityWars.Tests
             _host.Run(g =>
             {
                 LevelParameters p = g.CurrentLevel;
-                for (int i = 0; i < p.HealthPowerupFrames * 3; i++) g.PlayFrame();
-                int health = g.floaters.Count(f => f is Powerup && ((Powerup)f).PowerType == PowerupType.Health);
-                Assert.Equal(p.MaxHealthPowerups, health);
+                int frames = p.HealthPowerupFrames;
+                p.HealthPowerupFrames = 10;
+                try
+                {
+                    for (int i = 0; i < 50; i++) g.PlayFrame();
+                    int health = g.floaters.Count(f => f is Powerup && ((Powerup)f).PowerType == PowerupType.Health);
+                    Assert.Equal(p.MaxHealthPowerups, health);
+                }
+                finally
+                {
+                    p.HealthPowerupFrames = frames;
+                }
             });
         }
 

@@ -5,15 +5,10 @@ using Xunit;
 namespace GravityWars.Tests
 {
     /// <summary>Settings and high scores kept in UserData.</summary>
-    [Collection("game")]
-    public class SettingsTests
+    public class SettingsTests : GameTest
     {
-        readonly GameHost _host;
-
-        public SettingsTests(GameHost host)
+        public SettingsTests(GameHost host) : base(host)
         {
-            _host = host;
-            _host.Run(g => g.ReturnToMainMenu());
         }
 
         [Fact]
@@ -39,16 +34,23 @@ namespace GravityWars.Tests
             });
         }
 
-        [Fact]
-        public void AQualifyingScoreIsEnteredByNameInOrderAndAPoorOneIsNot()
+        /// <summary>Ends a one-player game with the given score and lets game over pass.</summary>
+        void EndGameWithScore(int score)
         {
+            _host.Run(g => g.ReturnToMainMenu());
             GameTests.StartOnePlayer(_host);
             _host.Run(g =>
             {
-                g.players[0].Score = 1200;
+                g.players[0].Score = score;
                 g.EndTheGame();
             });
             _host.Frames(200);
+        }
+
+        [Fact]
+        public void AQualifyingScoreIsEnteredByNameInOrderAndAPoorOneIsNot()
+        {
+            EndGameWithScore(1200);
             _host.Run(g =>
             {
                 Assert.Equal(GameState.enterHiScore, GravityWarsGame.Status.State);
@@ -59,16 +61,9 @@ namespace GravityWars.Tests
                 Assert.Equal(new[] { 2500, 2000, 1500, 1200, 1000 }, table.Select(s => s.Score));
                 Assert.Equal("ACE", table[3].PlayerName);
                 Assert.Equal("ACE", g.userData.PlayerName);
-                g.ReturnToMainMenu();
             });
 
-            GameTests.StartOnePlayer(_host);
-            _host.Run(g =>
-            {
-                g.players[0].Score = 10;
-                g.EndTheGame();
-            });
-            _host.Frames(200);
+            EndGameWithScore(10);
             _host.Run(g =>
             {
                 Assert.Equal(GameState.hiScores, GravityWarsGame.Status.State);
