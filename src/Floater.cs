@@ -97,7 +97,7 @@ namespace GravityWars
                         if (volume > 1) volume = 1;
                         float pan = 1 - (collisionObject.Mass / 90000f);
                         if (pan < -1) pan = -1;
-                        float forcePan = (Position.X - (GravityWarsGame.maxX / 2)) / (GravityWarsGame.maxX);
+                        float forcePan = MathHelper.Clamp((Position.X - (GravityWarsGame.maxX / 2)) / (GravityWarsGame.maxX), -1, 1);
 						GravityWarsGame.bounceSound.Play(volume, pan, forcePan);
                     }
                     else

@@ -68,6 +68,7 @@ namespace GravityWars.Tests
                 {
                     GravityWarsGame.Status.InvincibleMode = invincible;
                     Mine mine = new Mine(g);
+                    mine.Scale = 3f;
                     mine.Position = player.Position;
                     g.floaters.Add(mine);
                     player.Health = player.MaxHealth;

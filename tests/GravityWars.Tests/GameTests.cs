@@ -188,5 +188,22 @@ namespace GravityWars.Tests
                 Assert.False(g.queueAlly);
             });
         }
+
+        [Fact]
+        public void FloatersStillBounceFarOffScreen()
+        {
+            StartOnePlayer(_host);
+            _host.Run(g =>
+            {
+                // A mine's debris starts in one heap; far off screen its bounces still sound.
+                Mine mine = new Mine(g);
+                mine.Explode();
+                g.floaters.Clear();
+                g.floaters.AddRange(g.floatersQueue.OfType<Debris>());
+                g.floatersQueue.Clear();
+                foreach (Floater d in g.floaters) d.Position += new Vector2(3 * GravityWarsGame.maxX, 0);
+                foreach (Floater d in g.floaters) d.ProcessCollisions();
+            });
+        }
     }
 }
