@@ -489,12 +489,10 @@ namespace GravityWars
             _banner = _winBanner = null;
         }
 
-        SpaceShip makePlayerShip(int player)
+        void makePlayerShip(int player)
         {
-            SpaceShip ship = (SpaceShip)Activator.CreateInstance(PlayerShipTypes[player], player + 1, this);
-            PlayerShips[player] = ship;
-            ships.Add(ship);
-            return ship;
+            PlayerShips[player] = (SpaceShip)Activator.CreateInstance(PlayerShipTypes[player], player + 1, this);
+            ships.Add(PlayerShips[player]);
         }
 
         /// <summary>Starts the level numbered level (the duel arena in a two-player game).</summary>
@@ -518,6 +516,8 @@ namespace GravityWars
                 floaters.Add(new Planetoid(this, level % 2 == 0 ? Planetoid.PlanetoidImage.callisto : Planetoid.PlanetoidImage.dione));
             }
             addFloaters(p, true);
+            floaters.AddRange(floatersQueue);
+            floatersQueue.Clear();
 
             if (Status.Mode == PlayerMode.onePlayer)
             {
@@ -558,11 +558,6 @@ namespace GravityWars
             {
                 floatersQueue.Add(make());
             }
-            if (levelStart)
-            {
-                floaters.AddRange(floatersQueue);
-                floatersQueue.Clear();
-            }
         }
 
         void spawnPowerups(LevelParameters p)
@@ -602,10 +597,15 @@ namespace GravityWars
             _banner = null;
         }
 
+        TextAnimation banner(string text, Color color)
+        {
+            return new TextAnimation(TextAnimType.centred, text, fontCoalition, null, 8f, 5f, color, 2f);
+        }
+
         void showBanner(string text, Color color)
         {
             BannerText = text;
-            _banner = new TextAnimation(TextAnimType.centred, text, fontCoalition, null, 8f, 5f, color, 2f);
+            _banner = banner(text, color);
         }
 
         /// <summary>
@@ -686,7 +686,6 @@ namespace GravityWars
         {
             DuelTest.TestsComplete = false;
             DuelTest.InitializeTests();
-            clearWorld();
             CurrentMenu = null;
             Status = new GameStatus { Mode = PlayerMode.onePlayer, State = GameState.playing };
             level = 1;
@@ -882,7 +881,7 @@ namespace GravityWars
                 if (level == Levels.Length)
                 {
                     Status.GameWon = true;
-                    _winBanner = new TextAnimation(TextAnimType.centred, "YOU WIN!", fontCoalition, null, 8f, 5f, Color.Gold, 2f);
+                    _winBanner = banner("YOU WIN!", Color.Gold);
                 }
                 else
                 {
@@ -982,9 +981,7 @@ namespace GravityWars
         #region drawing
         protected override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(Color.Black);
             Matrix scale = Matrix.CreateScale(ScreenScale.X, ScreenScale.Y, 1);
-            bool inGame = CurrentMenu == null && (level > 0 || Status.State == GameState.countIn);
 
             drawBackground(scale);
 
@@ -1021,7 +1018,7 @@ namespace GravityWars
             }
             else
             {
-                if (inGame && !DuelTestRunning) drawHud();
+                if (level > 0 && !DuelTestRunning) drawHud();
                 drawState();
             }
             spriteBatch.End();
@@ -1029,6 +1026,7 @@ namespace GravityWars
             base.Draw(gameTime);
         }
 
+        /// <summary>The background covers the whole back buffer, so no other clear is needed.</summary>
         void drawBackground(Matrix scale)
         {
             if (PerformanceLevel == Performance.Lowest)
