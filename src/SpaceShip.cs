@@ -78,7 +78,7 @@ namespace GravityWars
 		private SoundEffectInstance _jet;
 		private int _maxEnergy;
 		private int _maxHealth;
-		private int _missiles;
+		private int _missiles = 3;
 		private Color _originalLaserColor;
 		private int _powerGunFrameCount;
 		private int _powerLaserFrameCount;

@@ -83,6 +83,23 @@ namespace GravityWars.Tests
         }
 
         [Fact]
+        public void ShipsStartWithTheirMissilesAndFiringOneUsesIt()
+        {
+            StartOnePlayer(_host);
+            _host.Run(g =>
+            {
+                SpaceShip player = g.PlayerShips[0];
+                Assert.Equal(3, player.MaxMissiles);
+                Assert.Equal(player.MaxMissiles, player.Missiles);
+                player.FireMissile();
+                Assert.Contains(g.missiles, m => m.Owner == player);
+                Assert.Equal(player.MaxMissiles - 1, player.Missiles);
+                Assert.Equal(2, new Fighter(0, g).Missiles);
+                Assert.Equal(0, new BeamSlinger(0, g).Missiles);
+            });
+        }
+
+        [Fact]
         public void TheTrialStopsAfterLevelThree()
         {
             StartOnePlayer(_host);
