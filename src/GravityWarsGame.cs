@@ -434,6 +434,7 @@ namespace GravityWars
             {
                 StartDuelTest();
             }
+            if (CurrentMenu == null) return; // a game has started: its ships play from the next frame
 
             // Now and then a ship flies across behind the menus.
             if (r.Next(400) == 0)
