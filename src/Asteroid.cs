@@ -14,6 +14,8 @@ namespace GravityWars
 		public Asteroid(GravityWarsGame game): base(game)
 		{
 			int spriteIndex = GravityWarsGame.r.Next(6) + 1;
+            if(_randomizeScale)
+			    this.Scale = (float)(((50 + GravityWarsGame.r.Next(50) + GravityWarsGame.r.Next(100))) / 200f);
 			assignScaledImage(spriteIndex);
 			init(game);
 		}
@@ -53,8 +55,6 @@ namespace GravityWars
 		{
             ExertsGravity = true;
             
-            if(_randomizeScale)
-			    this.Scale = (float)(((50 + GravityWarsGame.r.Next(50) + GravityWarsGame.r.Next(100))) / 200f);
 			this.Spin = (float)((float)(GravityWarsGame.r.Next(100)) / 100f) * Floater.MaxSpin;
 
 			this.Angle = MathHelper.ToRadians(GravityWarsGame.r.Next(360));

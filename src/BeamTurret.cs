@@ -19,7 +19,7 @@ namespace GravityWars
         protected int laserShotLength = 15;
         protected int _shotLife = 0;
         protected Vector2[] beamEndPos = new Vector2[1];   // Used for dynamic beam length
-        static protected int beamDamage = 9;
+        protected int beamDamage = 9;
         static protected int smokePerFrame = 20;
         protected Color beamColor = Color.Red;
         protected SoundEffectInstance beamSound = GravityWarsGame.beamSound.CreateInstance();
@@ -201,7 +201,7 @@ namespace GravityWars
                                 if (!(GravityWarsGame.Status.InvincibleMode &&
                                     (s.Team == Alliance.player1)))
                                 {
-                                    s.Health -= BeamTurret.beamDamage;
+                                    s.Health -= beamDamage;
                                     if (s.Health <= 0)
                                     {
                                         s.Health -= 200; // combined with normal explosion damage == 250
@@ -255,10 +255,9 @@ namespace GravityWars
 
     public class ViperTurret : BeamTurret
     {
-        static protected int beamDamage = 12;
-
         public ViperTurret(int player, GravityWarsGame g, SpaceShip owner) : base(player, g, owner) 
         {
+            beamDamage = 12;
             Image = GravityWarsGame.viperTurretTexture;
             Origin = new Vector2(19, 7);
             LaserPosition = new Vector2(0, 4);

@@ -60,7 +60,7 @@ namespace GravityWars
                         Vector2 diff = target.Position - Position;
                         _targetArc = GravityWars.Pilot.FindVisualRadius(target.ImageRadius, diff.Length());
 
-                        if (Math.Abs(Angle - targetAngle) < _targetArc)
+                        if (Math.Abs(MathHelper.WrapAngle(Angle - targetAngle)) < _targetArc)
                         {
                             if (FireLaser())
                             {

@@ -139,6 +139,7 @@ namespace GravityWars
                         {
                             floater.Explode();
                         }
+                        break;
                     }
                 }
             }
@@ -152,7 +153,7 @@ namespace GravityWars
 
         protected void checkShieldCollisions()
         {
-            for (int i = 0; i < GravityWarsGame.ThisGame.shields.Count; i++)
+            for (int i = 0; i < GravityWarsGame.ThisGame.shields.Count && !Expired; i++)
             {
                 if (GravityWarsGame.ThisGame.shields[i].Owner != Owner && GravityWarsGame.ThisGame.shields[i].Active)
                 {
@@ -173,7 +174,7 @@ namespace GravityWars
         protected void checkShipCollisions()
         {
             // ships
-            for (int i = 0; i < Owner.Game.ships.Count; i++)
+            for (int i = 0; i < Owner.Game.ships.Count && !Expired; i++)
             {
                 SpaceShip s = Owner.Game.ships[i];
                 if (s != Owner && !s.Crashed)

@@ -69,7 +69,10 @@ namespace GravityWars
                 new WaitCallback(PlaySparks), p);
             }
             foreach (GravityWarsGame.ListPlayParams ape in autoEvents)
+            {
                 ape.autoEvent.WaitOne();
+                ape.autoEvent.Dispose();
+            }
         }
 
         private void PlaySparks(object s)

@@ -113,6 +113,7 @@ namespace GravityWars
 					// Waiting on every event ensures that all particles have moved before Play
 					// returns.
 					dp.autoEvent.WaitOne();
+					dp.autoEvent.Dispose();
 				}
 			}
 		}

@@ -100,9 +100,10 @@ namespace GravityWars
             }
             else
             {
-                if (frameCount == 1)
+                if (_starting)
                 {
                     initExplosion();
+                    _starting = false;
                 }
             }
                 

@@ -57,7 +57,7 @@ namespace GravityWars
             }
             Angle = Angle + Spin;
             Position = Position + Momentum;
-            if (Spin > MaxSpin)
+            if (Math.Abs(Spin) > MaxSpin)
             {
                 Spin = Spin*SpinControlMultiplier;
             }

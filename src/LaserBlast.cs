@@ -83,6 +83,7 @@ namespace GravityWars
                         {
                             floater.Disintegrate(pos, 4.0f, 50);
                         }
+                        return;
                     }
                 }
             }
@@ -100,6 +101,7 @@ namespace GravityWars
                             Shield.OuterRadius, 1))
                         {
                             Hit();
+                            return;
                         }
                     }
                 }
@@ -142,6 +144,7 @@ namespace GravityWars
                             pos = CollisionEngine.GetNearestSurfacePoint(pos, s, this);
                             s.Disintegrate(pos);
                         }
+                        return;
                     }
                 }
             }

@@ -53,7 +53,7 @@ namespace GravityWars
 
         private void checkShieldCollisions()
         {
-            for (int i = 0; i < GravityWarsGame.ThisGame.shields.Count; i++)
+            for (int i = 0; i < GravityWarsGame.ThisGame.shields.Count && !Expired; i++)
             {
                 if (GravityWarsGame.ThisGame.shields[i].Active)
                 {
@@ -105,7 +105,7 @@ namespace GravityWars
                 Vector2 newPosition = Vector2.Transform(Vector2.Zero, Transform);
                 d.Position = newPosition + Vector2.Transform(d.Origin,RotationMatrix*ScaleMatrix);
                 Vector2 vectorFromCenter = Vector2.Normalize(d.Position - Position);
-                d.Momentum = vectorFromCenter * (maxExplosionVelocity - minExplosionVelocity) * Helpers.GetRandomScale() + Momentum;
+                d.Momentum = vectorFromCenter * (minExplosionVelocity + (maxExplosionVelocity - minExplosionVelocity) * Helpers.GetRandomScale()) + Momentum;
                 d.Spin = Helpers.GetRandomScale() * Floater.MaxSpin;
                 Debris.AddToGameList(d);
             }

@@ -110,7 +110,7 @@ namespace GravityWars
 			}
 			if (!_outOfFuel)
 			{
-                Vector2 accelerationMomentum = (Helpers.AngleToVector(Angle)) * Acceleration;
+                Vector2 accelerationMomentum = (Helpers.AngleToVector(Angle)) * currentAcceleration;
 				Momentum += accelerationMomentum;
 			}            
 			Momentum += Helpers.GravitationMomentum(GravityWarsGame.ThisGame.floaters, Position,true);            
@@ -161,6 +161,7 @@ namespace GravityWars
 							// don't disintegrate asteroids for minimissiles (too small to make much of an impression)
 							f.Disintegrate(collisionPoint, 8f, 100f);
 						}
+						return;
 					}
 				}
 			}
@@ -174,6 +175,7 @@ namespace GravityWars
 						if (CollisionEngine.RadiusCollision(CollisionMask, Transform, GravityWarsGame.ThisGame.shields[i].Position, Shield.InnerRadius, Shield.OuterRadius))
 						{
 							Explode();
+							return;
 						}
 					}
 				}
@@ -194,6 +196,7 @@ namespace GravityWars
 						{
 							s.Explode();
 						}
+						return;
 					}
 				}
 			}
@@ -205,7 +208,7 @@ namespace GravityWars
 			{
 				_foundTarget = false;
 			}
-			else if (GravityWarsGame.gameIsSlow && !GravityWarsGame.economizeIfSlow)
+			else if (!(GravityWarsGame.gameIsSlow && GravityWarsGame.economizeIfSlow))
 			{
 				trackTargetClever();
 			}

@@ -61,6 +61,7 @@ namespace GravityWars
         public void Stop()
         {
             buzz.Stop();
+            buzz.Dispose();
         }
 
         public SpaceShip Owner
@@ -109,7 +110,7 @@ namespace GravityWars
                 for (int j = 0; j < harmonics.GetLength(0); j++)
                 {
                     harmonics[j, i].rootPosition += harmonics[j, i].rotationSpeed;
-                        harmonics[j, i].rotationSpeed = baseRotationSpeed * Helpers.GetRandomScale();
+                        harmonics[j, i].rotationSpeed = baseRotationSpeed * (Helpers.GetRandomScale()-0.5f);
                 }
             }
         }

@@ -78,7 +78,7 @@ namespace GravityWars
         {
             Matrix mwithr = _owner.Transform;
             Vector2 transformedPos = Vector2.Transform(Position, mwithr);
-            Vector2 CoordinateCenter = new Vector2(GravityWarsGame.fadeParticleTexture.Height * _scale / 2,GravityWarsGame.fadeParticleTexture.Height * _scale / 2);
+            Vector2 CoordinateCenter = new Vector2(GravityWarsGame.fadeParticleTexture.Height / 2f,GravityWarsGame.fadeParticleTexture.Height / 2f);
             spriteBatch.Draw(GravityWarsGame.fadeParticleTexture, transformedPos, null,
                 _color, 0.0f, CoordinateCenter, _scale, SpriteEffects.None, 0.0f);
         }

@@ -235,7 +235,7 @@ namespace GravityWars
                 // sqrt(900 + 1600) / 2 = 25.
                 _image = value;
                 _imageArray = Helpers.TextureTo2DArray(_image);
-                _imageRadius = (float)Math.Sqrt((_image.Height * _image.Height + _image.Width * _image.Width)*_scale) / 2;
+                _imageRadius = (float)Math.Sqrt(_image.Height * _image.Height + _image.Width * _image.Width) * _scale / 2;
                 _pixelCount = Helpers.PixelCount(_imageArray);
                 Origin = Helpers.WeightedCenter(_imageArray);
             }

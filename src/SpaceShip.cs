@@ -80,6 +80,8 @@ namespace GravityWars
 		private int _maxHealth;
 		private int _missiles = 3;
 		private Color _originalLaserColor;
+		private int _originalGunReloadFrames;
+		private int _originalLaserReloadFrames;
 		private int _powerGunFrameCount;
 		private int _powerLaserFrameCount;
 		private float _starSprayerTargetAngle;
@@ -410,16 +412,21 @@ namespace GravityWars
 
 		public void GunPowerup()
 		{
+			if (!PowerGuns) _originalGunReloadFrames = GunReloadFrames;
 			GunReloadFrames = 5;
 			_powerGunFrameCount = 0;
 			PowerGuns = true;
 		}
 		public void LaserPowerup()
 		{
+			if (!PowerLasers)
+			{
+				_originalLaserReloadFrames = LaserReloadFrames;
+				_originalLaserColor = LaserColor;
+			}
 			LaserReloadFrames = 5;
 			_powerLaserFrameCount = 0;
 			PowerLasers = true;
-			_originalLaserColor = LaserColor;
 			LaserColor = Color.Red;
 		}
 
@@ -728,13 +735,13 @@ namespace GravityWars
 
 		private void powerDownGuns()
 		{
-			GunReloadFrames = 15;
+			GunReloadFrames = _originalGunReloadFrames;
 			PowerGuns = false;
 		}
 
 		private void powerDownLasers()
 		{
-			LaserReloadFrames = 15;
+			LaserReloadFrames = _originalLaserReloadFrames;
 			PowerLasers = false;
 			LaserColor = _originalLaserColor;
 		}

@@ -45,7 +45,7 @@ namespace GravityWars
 
         protected override void checkCollisions()
         {
-            for (int i = 0; i < Owner.Game.floaters.Count; i++)
+            for (int i = 0; i < Owner.Game.floaters.Count && !Expired; i++)
             {
                 Floater f = Owner.Game.floaters[i];
                 // Any floater except a Powerup explodes the bullet; DetectCollision returns
