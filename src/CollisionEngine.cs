@@ -142,7 +142,7 @@ namespace GravityWars
             {
                 for (int y1 = 0; y1 < texHeight; y1 += 2)
                 {
-                    if (tex[x1, y1].A >= alphaThreshold)
+                    if (tex[x1, y1].A > alphaThreshold)
                     {
                         mask.Add(new Vector2(x1, y1));
                     }
@@ -161,6 +161,8 @@ namespace GravityWars
         public static Vector2 GetNearestSurfacePoint(Vector2 collisionPoint, SpaceObject objHit, SpaceObject objHitting)
         {
             Vector2 momentum = (objHitting.Momentum - objHit.Momentum) * -1;
+            if (momentum == Vector2.Zero)
+                return collisionPoint; //no relative motion, no direction to drift in
             
             Vector2 normal = Vector2.Normalize(momentum);
 
@@ -322,7 +324,7 @@ namespace GravityWars
                     continue;
                 if (y2 < 0 || y2 >= texHeight)
                     continue;
-                if (tex2[x2, y2].A >= alphaThreshold)
+                if (tex2[x2, y2].A > alphaThreshold)
                 {
                     Vector2 wPoint = Vector2.Transform(maskPoint, mat1);
                     return wPoint; //returning world space points.
@@ -353,7 +355,7 @@ namespace GravityWars
                 {
                     
                     // If the pixel is a solid:
-                    if (tex1[x1, y1].A >= alphaThreshold1) 
+                    if (tex1[x1, y1].A > alphaThreshold1) 
                     {
                         Vector2 pos1 = new Vector2(x1, y1);
 
@@ -368,7 +370,7 @@ namespace GravityWars
                             if ((y2 >= 0) && (y2 < mat2Height))
                             {
                                 // If the pixel is a solid (ie not transparent) pixel:
-                                if (tex2[x2, y2].A >= alphaThreshold2)
+                                if (tex2[x2, y2].A > alphaThreshold2)
                                 {
                                     Vector2 wPoint = Vector2.Transform(pos1, mat1);
                                     return wPoint; //now returning world space points.
