@@ -133,7 +133,7 @@ namespace GravityWars
 
         // MISC. HELPERS
         /// <summary>
-        /// produces a float value from 0 to 1 from an X position on the screen,
+        /// produces a float value from -1 to 1 from an X position on the screen,
         /// this can be used for stereo calculations.
         /// </summary>
         /// <param name="xPosition">X position to be transposed onto the panning space</param>
@@ -141,9 +141,9 @@ namespace GravityWars
         {
             //center it to the screen
             float pan = ((xPosition / (GravityWarsGame.NativeScreenSize.X)) - .5f) * 2f;
-            // make sure pan is not above 1 and not below 0
+            // make sure pan is not above 1 and not below -1
             if (pan > 1f) pan = 1f;
-            else if (pan < 0f) pan = 0f;
+            else if (pan < -1f) pan = -1f;
             return pan;
         }
         /// <summary>
@@ -253,7 +253,7 @@ namespace GravityWars
                 {
                     if (minDistance > 0)
                     {
-                        return GetRandomPositionAwayFromShips(ships, minDistance, 0);
+                        return GetRandomPositionAwayFromShips(ships, 0, objectRadius);
                     }
                     return GetRandomPositionOffscreen(objectRadius, 1);
                 }
