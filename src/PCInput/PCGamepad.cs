@@ -23,8 +23,8 @@ namespace GravityWars.PCInput
 			22,
 			4,
 			5,
+			6,
 			7,
-			8,
 		};
 
 		public PCGamepad(Guid gamepadInstanceGuid)
@@ -44,6 +44,14 @@ namespace GravityWars.PCInput
 			}
 			catch
 			{
+				// access lost: acquire again so that a later read works
+				try
+				{
+					device.Acquire();
+				}
+				catch
+				{
+				}
 				return new GamePadState();
 			}
 			
