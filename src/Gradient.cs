@@ -31,10 +31,10 @@ namespace GravityWars
         {
             int pos = (int)(position * (_gradient.Width - 1));
             Color c;
-            if (pos < ImageArray.Length)
+            if (pos < ImageArray.GetLength(0))
                 c = _imageArray[pos, 0];
             else
-                c = _imageArray[_imageArray.Length - 1, 0];
+                c = _imageArray[_imageArray.GetLength(0) - 1, 0];
             return c;
         }
     }

@@ -15,7 +15,7 @@ namespace GravityWars
         private Vector2 _startPosition;
         private float _framesPerLetter;
         private float _frameCrossOver;
-        private int _frame = 0;
+        private int _frame = -1; // Draw counts it up first, so the first frame drawn is frame 0
         public bool Finished = false;
         private float _pitch = 1f;
         private float _startScale;

@@ -107,7 +107,7 @@ namespace GravityWars
 
         public static void Write(UserData data)
         {
-            var store = IsolatedStorageFile.GetUserStoreForDomain();
+            using var store = IsolatedStorageFile.GetUserStoreForDomain();
             string fileName = "hs.bin";
             var serializer = new DataContractSerializer(typeof(UserData));
 
@@ -127,7 +127,7 @@ namespace GravityWars
         }
         public static UserData Read()
         {
-            var store = IsolatedStorageFile.GetUserStoreForDomain();
+            using var store = IsolatedStorageFile.GetUserStoreForDomain();
             UserData data = null;
             var serializer = new DataContractSerializer(typeof(UserData));
 
