@@ -64,7 +64,7 @@ namespace GravityWars
 		int _frameOffset = GravityWarsGame.r.Next(100);
 		/// <summary>
 		/// Lower edge of the speed band: a coasting ship starts thrusting again only once its speed
-		/// is at or below this value.
+		/// is below this value.
 		/// </summary>
 		float _minSpeed;
 		/// <summary>
@@ -611,8 +611,8 @@ namespace GravityWars
 
 
 		/// <summary>
-		/// Pixel-level test. Walks in 20-unit steps from pos1 along the direction pos1 - pos2 and
-		/// checks each point against each floater's image. The first floater with a solid pixel at
+		/// Pixel-level test. Walks in 20-unit steps from pos1 toward pos2, up to pos2, and checks
+		/// each point against each floater's image. The first floater with a solid pixel at
 		/// a tested point is returned.
 		/// </summary>
 		public static Floater AsteroidBetweenAccurate(Vector2 pos1, Vector2 pos2, IEnumerable<Floater> obstructions)
@@ -620,7 +620,7 @@ namespace GravityWars
 			foreach (Floater asteroid in obstructions)
 			{
 
-				Vector2 direction = pos1 - pos2;
+				Vector2 direction = pos2 - pos1;
 
 				Vector2 momentum = (Vector2.Normalize(direction) * 20);
 
@@ -643,7 +643,7 @@ namespace GravityWars
 
 					pos += momentum;
 				}
-				while (Helpers.InScreenBounds(GravityWarsGame.NativeScreenSize, pos));
+				while (Helpers.InScreenBounds(GravityWarsGame.NativeScreenSize, pos) && Vector2.Distance(pos1, pos) <= direction.Length());
 			}
 			return null;
 
@@ -822,7 +822,7 @@ namespace GravityWars
 			if (ship.Momentum.Length() > 1)
 			{
 
-				float angleDiff = Helpers.VectorToAngle(Vector2.Normalize(ship.Momentum)) - Helpers.VectorToAngle(Vector2.Normalize(lineToPosition));
+				float angleDiff = MathHelper.WrapAngle(Helpers.VectorToAngle(Vector2.Normalize(ship.Momentum)) - Helpers.VectorToAngle(Vector2.Normalize(lineToPosition)));
 
 
 				if (Math.Abs(angleDiff) < Math.PI / 2)
@@ -1052,8 +1052,8 @@ namespace GravityWars
 
 			float angle = Helpers.VectorToAngle(_lineToTarget);
 
-			// Signed angle wrapped to the range -PI to PI, measured from the cached _lineToTarget.
-			return MathHelper.WrapAngle(angle - MyShip.Angle);
+			// Size, 0 to PI, of the turn from the ship's facing (angle plus PI) to _lineToTarget.
+			return Math.Abs(MathHelper.WrapAngle(angle - MyShip.Angle - (float)Math.PI));
 
 		}
 		void turnAwayFrom(SpaceObject obj)
@@ -1104,9 +1104,8 @@ namespace GravityWars
 			float mySpeed = MyShip.Momentum.Length();
 
 			// Hysteresis: a thrusting ship keeps thrusting until it reaches _maxSpeed, and a
-			// coasting ship restarts only at or below _minSpeed. For example, with a band of 2 to
-			// 6 a ship coasting at 4 stays coasting. With both bounds at 0, a ship at rest still
-			// gets true.
+			// coasting ship restarts only below _minSpeed. For example, with a band of 2 to 6 a
+			// ship coasting at 4 stays coasting. With both bounds at 0, a ship at rest stays still.
 			if (MyShip.Thrusting)
 			{
 
@@ -1120,7 +1119,7 @@ namespace GravityWars
 			{
 
 
-				if (mySpeed > _minSpeed)
+				if (mySpeed >= _minSpeed)
 				{
 
 					return false;
@@ -1492,7 +1491,7 @@ namespace GravityWars
 
                 // Retreat applies only when the target can hit this ship, health is under a sixth,
                 // level is above 0, and the ships are more than 500 apart.
-                if ((targetGunsCanHit() || targetGunError() < MathHelper.Pi / 10) && ((this.MyShip.Health < MyShip.MaxHealth / 6 && this._level > 0))
+                if ((targetGunsCanHit() || Math.Abs(targetGunError()) < MathHelper.Pi / 10) && ((this.MyShip.Health < MyShip.MaxHealth / 6 && this._level > 0))
                     && Vector2.Distance(MyShip.Position, Target.Position) > 500)
                 {
 					if(!doAction)
@@ -1630,7 +1629,7 @@ namespace GravityWars
                         {
                             if (gunTargets[i].inRange)
                             {
-                                if (Math.Abs(MyShip.Angle - (gunTargets[i].angle + _aimError)) < _targetArc)
+                                if (Math.Abs(MathHelper.WrapAngle(MyShip.Angle - (gunTargets[i].angle + _aimError))) < _targetArc)
                                 {
                                     // A new aim error is drawn only when the gun actually fires,
                                     // so a failed shot keeps the same offset.
@@ -1647,7 +1646,7 @@ namespace GravityWars
                         {
 
 
-                            if (Math.Abs(MyShip.Angle - (laserTargets[i] + _aimError)) < _targetArc)
+                            if (Math.Abs(MathHelper.WrapAngle(MyShip.Angle - (laserTargets[i] + _aimError))) < _targetArc)
                             {
 
                                 if (MyShip.FireLaser())
