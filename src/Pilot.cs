@@ -39,12 +39,12 @@ namespace GravityWars
 		/// <summary>
 		/// The position the ship runs to for safety
 		/// </summary>
-		Vector2 _clearPosition = new Vector2(-1,-1);
+		Vector2 _clearPosition = GravityWarsGame.InvalidVector2;
 
 		/// <summary>
 		/// the position that offers some protection from guns but still has good shooting lines
 		/// </summary>
-		Vector2 _safePosition = new Vector2(-1,-1);
+		Vector2 _safePosition = GravityWarsGame.InvalidVector2;
 
 		/// <summary>
 		/// the angle the target takes in the field of view
@@ -282,7 +282,6 @@ namespace GravityWars
 		/// <returns></returns>
 		public static GunAimData FindGunAngle(SpaceObject shootingShip, SpaceObject targetShip, float bulletSpeed, int maxRange)
 		{
-			float distance = Vector2.Distance(shootingShip.Position, targetShip.Position);
 
 
 			// First estimate: frames for a bullet to reach where the target is now. An impossible
@@ -404,16 +403,16 @@ namespace GravityWars
 
 				// The bullet's world velocity is the shooter's momentum plus muzzle velocity along
 				// the firing angle, with +PI for the ship-angle convention.
-				Vector2 bulletVelocity1 = bulletSource.Momentum + Helpers.AngleToVector(angle + (float)Math.PI) * bulletSpeed;
+				Vector2 bulletVelocity = bulletSource.Momentum + Helpers.AngleToVector(angle + (float)Math.PI) * bulletSpeed;
 
 				
-				Matrix rotation2 = Matrix.CreateRotationZ(-angle + (float)Math.PI);
+				Matrix rotation = Matrix.CreateRotationZ(-angle + (float)Math.PI);
 
 
 
 				// After this rotation, the code takes the X component as the bullet's speed toward
 				// the target.
-				Vector2 newMomentum = Vector2.Transform(bulletVelocity1, rotation2);
+				Vector2 newMomentum = Vector2.Transform(bulletVelocity, rotation);
 
 
 
@@ -430,10 +429,7 @@ namespace GravityWars
 
 
 				// Straight distance divided by closing speed, truncated to whole frames.
-				int retVal = (int)(Vector2.Distance(targetPosition, bulletSource.Position) / speed);
-
-
-				return retVal;
+				return (int)(Vector2.Distance(targetPosition, bulletSource.Position) / speed);
 			}
 
 
@@ -458,10 +454,10 @@ namespace GravityWars
 
 			// Rotates the source momentum into a frame whose X axis lies along the line to the
 			// target, so that Y becomes sideways drift.
-			Matrix rotation1 = Matrix.CreateRotationZ(-angle);
+			Matrix rotation = Matrix.CreateRotationZ(-angle);
 
 
-			Vector2 newMomentum = Vector2.Transform(bulletSource.Momentum, rotation1);
+			Vector2 newMomentum = Vector2.Transform(bulletSource.Momentum, rotation);
 
 
 
@@ -854,11 +850,7 @@ namespace GravityWars
 
 
 			// Unlike turnAngle, this returns the new absolute ship angle, not a step.
-			float ret = ship.Angle + ch;
-
-			
-
-			return ret;
+			return ship.Angle + ch;
 
 
 		}
@@ -1059,11 +1051,11 @@ namespace GravityWars
 		void turnAwayFrom(SpaceObject obj)
 		{
 
-			Vector2 lineToObj = (MyShip.Position - obj.Position);
+			Vector2 lineFromObj = (MyShip.Position - obj.Position);
 
 			// The line already points from the object to the ship. Adding PI applies the
 			// ship-angle convention, so the nose ends up pointing away from the object.
-			float angle = Helpers.VectorToAngle(lineToObj) + (float)Math.PI;
+			float angle = Helpers.VectorToAngle(lineFromObj) + (float)Math.PI;
 
 
 			turnToAngle(angle);
@@ -1190,9 +1182,7 @@ namespace GravityWars
 
 			// Uniform in [-max/2, max/2) in steps of max/1000. For example, a 23 degree maximum
 			// gives up to about 11.5 degrees either side.
-			float error = ((float)(GravityWarsGame.r.Next(1000)) / 1000f * _maxAimError) - _maxAimError / 2f;
-
-			return error;
+			return ((float)(GravityWarsGame.r.Next(1000)) / 1000f * _maxAimError) - _maxAimError / 2f;
 		}
 
 		void turnToAngle(float angle)
@@ -1206,9 +1196,7 @@ namespace GravityWars
 			// after the step.
 			float chg = Math.Abs(angleDiff) > MyShip.RotationSpeed ? MyShip.RotationSpeed * angleDiff / Math.Abs(angleDiff) : angleDiff;
 
-			float newAngle = MyShip.Angle + chg;
-
-			MyShip.Angle = newAngle;
+			MyShip.Angle += chg;
 
 		}
 
@@ -1386,7 +1374,7 @@ namespace GravityWars
 
 			// Set when fleeing a neutron star. It keeps retreat and aiming from overriding the
 			// flee heading, but weapons can still fire.
-			bool doAction = false;
+			bool fleeing = false;
 
 			//default level actions
 
@@ -1432,7 +1420,7 @@ namespace GravityWars
 					// the ship flees.
 					_maxSpeed = 100;
 					_minSpeed = 100;
-					doAction = true;
+					fleeing = true;
 
 				}
 
@@ -1494,7 +1482,7 @@ namespace GravityWars
                 if ((targetGunsCanHit() || Math.Abs(targetGunError()) < MathHelper.Pi / 10) && ((this.MyShip.Health < MyShip.MaxHealth / 6 && this._level > 0))
                     && Vector2.Distance(MyShip.Position, Target.Position) > 500)
                 {
-					if(!doAction)
+					if(!fleeing)
 					{
                     _minSpeed = 6;
                     _maxSpeed = 8;
@@ -1541,7 +1529,7 @@ namespace GravityWars
                     // wins the comparison below.
                     float laserDiff = 2 * (float)Math.PI;
 
-                    float gunDiff = MyShip.Angle;
+                    float gunAngle = MyShip.Angle;
                     if (MyShip.LasersEnabled)
                     {
 
@@ -1565,14 +1553,14 @@ namespace GravityWars
 
 
 
-                        gunDiff = gunTargets[0].angle;
+                        gunAngle = gunTargets[0].angle;
 
 
                         // The gun angle replaces the laser angle only if it needs a smaller turn
                         // and the shot is in range.
-                        if (Math.Abs(MathHelper.WrapAngle(gunDiff - MyShip.Angle)) < laserDiff && gunTargets[0].inRange)
+                        if (Math.Abs(MathHelper.WrapAngle(gunAngle - MyShip.Angle)) < laserDiff && gunTargets[0].inRange)
                         {
-                            angle = gunDiff;
+                            angle = gunAngle;
 
                         }
 
@@ -1587,7 +1575,7 @@ namespace GravityWars
 
 
 
-                    if (!doAction)
+                    if (!fleeing)
                     {
 
                         // The stored aim error is applied to every turn, so lower levels settle on
@@ -1609,8 +1597,8 @@ namespace GravityWars
                     for (int i = 0; i < targets.Count; i++)
                     {
 
-                        bool fired = false;
-                        bool fired2 = false;
+                        bool gunFired = false;
+                        bool laserFired = false;
 
 
 
@@ -1625,7 +1613,7 @@ namespace GravityWars
 
 
                         //figure out if the target is aligned with each weapon
-                        if (MyShip.GunPosition.Count > 0 && !fired)
+                        if (MyShip.GunPosition.Count > 0 && !gunFired)
                         {
                             if (gunTargets[i].inRange)
                             {
@@ -1636,13 +1624,13 @@ namespace GravityWars
                                     if (MyShip.FireGun())
                                         _aimError = makeAimError();
 
-                                    fired = true;
+                                    gunFired = true;
                                 }
                             }
 
                         }
 
-                        if (MyShip.LasersEnabled && !fired2)
+                        if (MyShip.LasersEnabled && !laserFired)
                         {
 
 
@@ -1654,7 +1642,7 @@ namespace GravityWars
                                     _aimError = makeAimError();
                                 }
 
-                                fired2 = true;
+                                laserFired = true;
                             }
                         }
 
