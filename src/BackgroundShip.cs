@@ -12,8 +12,7 @@ namespace GravityWars
             Position = new Vector2(-200, GravityWarsGame.r.Next(100, (int)GravityWarsGame.NativeScreenSize.Y - 100));
             Vector2 target = new Vector2(GravityWarsGame.NativeScreenSize.X, GravityWarsGame.NativeScreenSize.Y / 2 + 800 * Helpers.GetRandomScale() - 450);
             Vector2 vector = target - Position;
-            float angle = Helpers.VectorToAngle(vector) + (float)Math.PI;
-            Angle = angle;
+            Angle = Helpers.VectorToAngle(vector) + (float)Math.PI;
             Momentum = Vector2.Normalize(vector) * 30;
         }
 
@@ -43,9 +42,9 @@ namespace GravityWars
         public override void Draw()
         {
             SpriteBatch b = Game.spriteBatch;
-            foreach (var obj in _flames)
+            foreach (var flame in _flames)
             {
-                obj.Draw(b);
+                flame.Draw(b);
             }
             base.Draw(b);
         }

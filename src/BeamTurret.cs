@@ -41,7 +41,7 @@ namespace GravityWars
         public override void Play()
         {
 
-            if(_frameCount %3 == 0 && Health < MaxHealth)Health++;
+            if(_frameCount % healFrameCount == 0 && Health < MaxHealth)Health++;
             _frameCount++;
             if (_laserReloadCountDown > 0) _laserReloadCountDown--;
 
@@ -86,17 +86,17 @@ namespace GravityWars
 
         public override bool FireLaser()
         {
-            bool gotShot = false;
+            bool fired = false;
 
             if (_laserReloadCountDown == 0)
             {
-                gotShot = true;
+                fired = true;
                 _laserReloadCountDown = LaserReloadFrames;
                 _shotLife = laserShotLength;
             }
 
-            _beamShooting = gotShot;
-            return gotShot;
+            _beamShooting = fired;
+            return fired;
         }
         
         protected virtual void aimBeam()
@@ -159,8 +159,8 @@ namespace GravityWars
 
         protected bool calculateBeam(Vector2 laserPos, int beam)
         {
-            Vector2 color = laserPos;
-            Vector2 vector = Vector2.Normalize(Helpers.AngleToVector(Angle + (float)Math.PI));
+            Vector2 beamPoint = laserPos;
+            Vector2 beamStep = Vector2.Normalize(Helpers.AngleToVector(Angle + (float)Math.PI));
             
             // Ships other than the owner are collision objects too.
 
@@ -179,13 +179,13 @@ namespace GravityWars
                 if(count%2 == 0)
                 {
                     CollisionEngine.BeamCollision laserBlock = CollisionEngine.DetectBeamCollision(
-                        color,
+                        beamPoint,
                         objectsToCollideWith,
                         Game.shields.Where(s => s.Owner != _owner));
 
                     if (laserBlock.Collision)
                     {
-                        beamEndPos[beam] = color;
+                        beamEndPos[beam] = beamPoint;
                         if (laserBlock.CollisionObject != null)
                         {
                             // Laser is turned off if it hits a friend's ship
@@ -205,7 +205,7 @@ namespace GravityWars
                                     if (s.Health <= 0)
                                     {
                                         s.Health -= 200; // combined with normal explosion damage == 250
-                                        s.Disintegrate(color);
+                                        s.Disintegrate(beamPoint);
                                     }
                                 }
                             }
@@ -213,14 +213,14 @@ namespace GravityWars
                             // Send in 20 smoke particles per frame
                             for (int i = 0; i < smokePerFrame; i++)
                             {
-                                SmokeParticle.AddToGameList(new SmokeParticle(color, Vector2.Zero));
+                                SmokeParticle.AddToGameList(new SmokeParticle(beamPoint, Vector2.Zero));
                             }
                         }
                         break;
                     }
                 }
 
-                color += vector;
+                beamPoint += beamStep;
             }
 
             return true;
@@ -240,8 +240,7 @@ namespace GravityWars
 
         protected override float makeAimError()
         {
-            float result = (GravityWarsGame.r.Next(1000) / 1000f) * _maxAimError - _maxAimError / 2;
-            return result;
+            return (GravityWarsGame.r.Next(1000) / 1000f) * _maxAimError - _maxAimError / 2;
         }
 
         protected void turnToAngle(float angle)

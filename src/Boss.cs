@@ -112,8 +112,8 @@ namespace GravityWars
 			int counter = _frameCount % lightCycleFrames;
 			for(int i = 0; i < 8; i++)
 			{
-				int frameCount = (int)(((float)i / 8f) * lightCycleFrames);
-				if(frameCount == counter)
+				int flashFrame = (int)((i / 8f) * lightCycleFrames);
+				if(flashFrame == counter)
 				{
 					Flash f = new Flash(Position + lights[i], new Color(215,215,255), 6, .25f, false);
 					Flash.AddToGameList(f);

@@ -39,7 +39,7 @@ namespace GravityWars
 
         public override void Play()
         {
-            if (_frameCount % 3 == 0 && Health < MaxHealth) Health++;
+            if (_frameCount % healFrameCount == 0 && Health < MaxHealth) Health++;
             _frameCount++;
 
             if (_laserReloadCountDown > 0) _laserReloadCountDown--;
@@ -64,8 +64,8 @@ namespace GravityWars
                         {
                             if (FireLaser())
                             {
-                                Vector2 offset = Vector2.Transform(LaserPosition, Transform);
-                                Flash f = new Flash(offset, new Color(255, 255, 150), 3, 0.5f, false);
+                                Vector2 muzzlePosition = Vector2.Transform(LaserPosition, Transform);
+                                Flash f = new Flash(muzzlePosition, new Color(255, 255, 150), 3, 0.5f, false);
                                 Flash.AddToGameList(f);
                                 (_owner as Boss).Flashes.Add(f);
                                 _aimError = makeAimError();
@@ -78,22 +78,21 @@ namespace GravityWars
 
         public override bool FireLaser()
         {
-            bool gotShot = false;
+            bool fired = false;
 
             if (_laserReloadCountDown == 0)
             {
-                gotShot = true;
+                fired = true;
                 LaserBlast.AddToGameList(new BossFireball(this));
                 _laserReloadCountDown = LaserReloadFrames;
                 GravityWarsGame.gunSound.Play(.25f, -.5f, Helpers.GetPanValue(Position.X));
             }
-            return gotShot;
+            return fired;
         }
 
         protected virtual float makeAimError()
         {
-            float result = (GravityWarsGame.r.Next(1000) / 1000f) * _maxAimError - _maxAimError / 2;
-            return result;
+            return (GravityWarsGame.r.Next(1000) / 1000f) * _maxAimError - _maxAimError / 2;
         }
 
         private void turnToAngle(float angle)

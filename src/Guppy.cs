@@ -36,11 +36,11 @@ namespace GravityWars
         // The standard fireball gun.
         public override bool FireGun()
         {
-            bool gotShot = false;
+            bool fired = false;
 
             if (_gunReloadCountDown == 0)
             {
-                gotShot = true;
+                fired = true;
                 for (int i = 0; i < GunPosition.Count; i++)
                 {
                     Bullet.AddToGameList(new FuzzBullet(this, i));
@@ -49,7 +49,7 @@ namespace GravityWars
                 GravityWarsGame.gunSound.Play(0.15f, 0, Helpers.GetPanValue(Position.X));
             }
 
-            return gotShot;
+            return fired;
         }
     }
 }

@@ -234,17 +234,17 @@ namespace GravityWars
             {
                 barColor = Color.Orange;
             }
-            if (Energy < 200)
+            if (Energy < MinimumEnergy)
             {
                 barColor = Color.Red;
             }
-            float diff = (float)Energy / (float)MaxEnergy;
-            int length = (int)(40 * diff);
+            float energyPercent = (float)Energy / (float)MaxEnergy;
+            int length = (int)(40 * energyPercent);
             Vector2 EnergyBarLoc = new Vector2(Position.X - 20, Position.Y - this.ImageRadius - 15);
-            Vector2 offset = new Vector2(length, 5);
+            Vector2 barSize = new Vector2(length, 5);
 
             s.Draw(GravityWarsGame.pixel, EnergyBarLoc, null, barColor,
-                        0f, new Vector2(0f, 0f), offset,
+                        0f, new Vector2(0f, 0f), barSize,
                         SpriteEffects.None, 1.0f);
         }
         #endregion

@@ -27,7 +27,7 @@ namespace GravityWars
 			this.JetPosition = new Vector2(79, 19);
 			this.JetSeparation = 18;
             this.ThrustPerFrame = 0.18f;
-			this.MaxHealth = (int)((float)this.MaxHealth * 1.3f);
+			this.MaxHealth = (int)(this.MaxHealth * 1.3f);
 			_flamesPerFrame = 25;
 		}
 

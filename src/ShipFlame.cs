@@ -40,7 +40,6 @@ namespace GravityWars
         {
             _owner = ship;
             Position = ship.JetPosition;
-            Vector2 jPos = ship.JetPosition;
             //determine a random jet along the axis of the ship
             ThreadSafeRandom tsr = GravityWarsGame.r;
             int whichjet = tsr.Next(ship.NumJets);
@@ -76,11 +75,10 @@ namespace GravityWars
         }
         public void Draw(SpriteBatch spriteBatch)
         {
-            Matrix mwithr = _owner.Transform;
-            Vector2 transformedPos = Vector2.Transform(Position, mwithr);
-            Vector2 CoordinateCenter = new Vector2(GravityWarsGame.fadeParticleTexture.Height / 2f,GravityWarsGame.fadeParticleTexture.Height / 2f);
+            Vector2 transformedPos = Vector2.Transform(Position, _owner.Transform);
+            Vector2 origin = new Vector2(GravityWarsGame.fadeParticleTexture.Height / 2f,GravityWarsGame.fadeParticleTexture.Height / 2f);
             spriteBatch.Draw(GravityWarsGame.fadeParticleTexture, transformedPos, null,
-                _color, 0.0f, CoordinateCenter, _scale, SpriteEffects.None, 0.0f);
+                _color, 0.0f, origin, _scale, SpriteEffects.None, 0.0f);
         }
     }
 }

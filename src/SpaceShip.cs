@@ -486,7 +486,7 @@ namespace GravityWars
 			{
 				if (Health < (int)(MaxHealth / 3F))
 				{
-					float n = (1 - (float)Health / (float)(MaxHealth / 3F)) * _maxSmoke;
+					float n = (1 - (float)Health / (MaxHealth / 3F)) * _maxSmoke;
 					lock (this)
 					{
 						for (int i = 0; i < n; i++)

@@ -25,8 +25,8 @@ namespace GravityWars
             JetPosition = new Vector2(116, 49);
             JetSeparation = 5;
             NumJets = 4;
-            MaxHealth = (int)((float)7500 * GravityWarsGame.GlobalShipStrength);
-            MaxEnergy = (int)((float)5000 * GravityWarsGame.GlobalShipStrength);
+            MaxHealth = (int)(7500 * GravityWarsGame.GlobalShipStrength);
+            MaxEnergy = (int)(5000 * GravityWarsGame.GlobalShipStrength);
             _flamesPerFrame = 25;
             ThrustPerFrame = .05f;
             RotationSpeed = .02f;
