@@ -15,7 +15,7 @@ namespace GravityWars
 		{
 			int spriteIndex = GravityWarsGame.r.Next(6) + 1;
             if(_randomizeScale)
-			    this.Scale = (float)(((50 + GravityWarsGame.r.Next(50) + GravityWarsGame.r.Next(100))) / 200f);
+			    this.Scale = (50 + GravityWarsGame.r.Next(50) + GravityWarsGame.r.Next(100)) / 200f;
 			assignScaledImage(spriteIndex);
 			init(game);
 		}
@@ -55,7 +55,7 @@ namespace GravityWars
 		{
             ExertsGravity = true;
             
-			this.Spin = (float)((float)(GravityWarsGame.r.Next(100)) / 100f) * Floater.MaxSpin;
+			this.Spin = GravityWarsGame.r.Next(100) / 100f * Floater.MaxSpin;
 
 			this.Angle = MathHelper.ToRadians(GravityWarsGame.r.Next(360));
 

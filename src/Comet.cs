@@ -52,16 +52,15 @@ namespace GravityWars
             }
 
             int processorsUsed = GravityWarsGame.numCores * 2;
-            int index = (int)Math.Ceiling((double)sparks.Count / (double)processorsUsed);
+            int sparksPerWorker = (int)Math.Ceiling((double)sparks.Count / (double)processorsUsed);
             List<GravityWarsGame.ListPlayParams> autoEvents = new List<GravityWarsGame.ListPlayParams>();
 
             for (int i = 0; i < processorsUsed; i++)
             {
-                AutoResetEvent autoEvent = new AutoResetEvent(false);
                 GravityWarsGame.ListPlayParams p = new GravityWarsGame.ListPlayParams();
-                p.autoEvent = autoEvent;
-                p.First = i * index;
-                p.Last = (i + 1) * index;
+                p.autoEvent = new AutoResetEvent(false);
+                p.First = i * sparksPerWorker;
+                p.Last = (i + 1) * sparksPerWorker;
                 if (p.Last > sparks.Count) p.Last = sparks.Count; 
 
                 autoEvents.Add( p);

@@ -10,7 +10,7 @@ namespace GravityWars
         public Debris(GravityWarsGame game)
             : base(game)
         {
-            this.Spin = (float)(GravityWarsGame.r.Next(100) / 100f) * MaxSpin;
+            this.Spin = GravityWarsGame.r.Next(100) / 100f * MaxSpin;
         }
 
         public override Texture2D Image

@@ -100,8 +100,8 @@ namespace GravityWars
 
             //Using a particle generator to model gravity on each and every one of a large number of particles causes the game to bog down
             //to almost a standstill, especially when there are many pieces on screen. You just can't actually see the effect anyway, since
-            //the pieces are so small and rendered so quick. If PerformanceLevel == 0, then skip this.
-            if (GravityWarsGame.ThisGame.PerformanceLevel != 0 && (!GravityWarsGame.gameIsSlow || !GravityWarsGame.economizeIfSlow))
+            //the pieces are so small and rendered so quick. If PerformanceLevel is Lowest, then skip this.
+            if (GravityWarsGame.ThisGame.PerformanceLevel != Performance.Lowest && (!GravityWarsGame.gameIsSlow || !GravityWarsGame.economizeIfSlow))
                 _momentum += Helpers.GravitationMomentum(GravityWarsGame.ThisGame.floaters, ScreenPos, true);
             // With the default 0.995 multiplier and no gravity added, momentum halves after about
             // 138 frames.

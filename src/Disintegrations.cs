@@ -96,9 +96,8 @@ namespace GravityWars
 				List<DisintegrationPlayParams> plist = new List<DisintegrationPlayParams>();
 				for (int i = 0; i < GravityWarsGame.numCores * 2; i++)
 				{
-					var autoEvent = new AutoResetEvent(false);
 					DisintegrationPlayParams dp = new DisintegrationPlayParams();
-					dp.autoEvent = autoEvent;
+					dp.autoEvent = new AutoResetEvent(false);
 					dp.FirstParticle = i * iterations;
 					dp.LastParticle = (i + 1) * iterations;
 					if (dp.LastParticle > this.particles.Length)

@@ -95,10 +95,10 @@ namespace GravityWars
                         //PLAY SOUND
                         float volume = 0.2f * (deflection.totalCollisionMomentum.Length() / 3f);
                         if (volume > 1) volume = 1;
-                        float pan = 1 - (collisionObject.Mass / 90000f);
-                        if (pan < -1) pan = -1;
-                        float forcePan = MathHelper.Clamp((Position.X - (GravityWarsGame.maxX / 2)) / (GravityWarsGame.maxX), -1, 1);
-						GravityWarsGame.bounceSound.Play(volume, pan, forcePan);
+                        float pitch = 1 - (collisionObject.Mass / 90000f);
+                        if (pitch < -1) pitch = -1;
+                        float pan = MathHelper.Clamp((Position.X - (GravityWarsGame.maxX / 2)) / (GravityWarsGame.maxX), -1, 1);
+						GravityWarsGame.bounceSound.Play(volume, pitch, pan);
                     }
                     else
                     {

@@ -70,8 +70,8 @@ namespace GravityWars
         {
             if (!Expired)
             {
-                int particles = 8;
-                Disintegration d = new Disintegration(this, 0, GravityWarsGame.ThisGame.DisintegrationLifeTime, true, null, null, particles, false, 1f);
+                int pieceSize = 8;
+                Disintegration d = new Disintegration(this, 0, GravityWarsGame.ThisGame.DisintegrationLifeTime, true, null, null, pieceSize, false, 1f);
                 Disintegration.AddToGameList(d);
                 Expired = true;
                 GravityWarsGame.smashSound.Play(1, 0, Helpers.GetPanValue(Position.X));

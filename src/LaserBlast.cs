@@ -31,8 +31,7 @@ namespace GravityWars
             Vector2 laserPos = new Vector2(Owner.LaserPosition.X, Owner.LaserPosition.Y + (Owner.LaserSeparation * laser));
             this.Position = Owner.Position;
             Angle = Owner.Angle;
-            Matrix newTransform = Owner.Transform;
-            Position = Vector2.Transform(laserPos, newTransform);
+            Position = Vector2.Transform(laserPos, Owner.Transform);
         }
         #endregion
 

@@ -28,8 +28,8 @@ namespace GravityWars
 
             Vector2 vectorFromCenter = Position - GravityWarsGame.ScreenCenter;
             float angleFromCenter = Helpers.VectorToAngle(vectorFromCenter);
-            float spinAngle = angleFromCenter + MathHelper.PiOver2 + MathHelper.ToRadians(GravityWarsGame.r.Next(20) - 10);
-            Momentum = MaxMomentum * Helpers.AngleToVector(spinAngle);
+            float momentumAngle = angleFromCenter + MathHelper.PiOver2 + MathHelper.ToRadians(GravityWarsGame.r.Next(20) - 10);
+            Momentum = MaxMomentum * Helpers.AngleToVector(momentumAngle);
         }
 
         public override Texture2D Image
@@ -70,10 +70,9 @@ namespace GravityWars
         public override void Draw(SpriteBatch spriteBatch)
         {
             base.Draw(spriteBatch);
-            float v = Helpers.Pulse(_framesPerPulse, _frameCount);
-            _alpha = (byte)(v * 255);
-            Matrix transformMatrix = Transform;
-            Vector2 effectsPosition = Vector2.Transform(new Vector2(Image.Width / 2, Image.Height / 2), transformMatrix);
+            float pulse = Helpers.Pulse(_framesPerPulse, _frameCount);
+            _alpha = (byte)(pulse * 255);
+            Vector2 effectsPosition = Vector2.Transform(new Vector2(Image.Width / 2, Image.Height / 2), Transform);
             Texture2D effectTexture = GravityWarsGame.roundParticleTexture;
             spriteBatch.Draw(GravityWarsGame.roundParticleTexture,effectsPosition, null, new Color(255,0,0,(int)_alpha),0, new Vector2(effectTexture.Width/2, effectTexture.Height / 2),.5f, SpriteEffects.None, 1);
 

@@ -49,7 +49,7 @@ namespace GravityWars
 			currentAcceleration = Acceleration;
 			Vector2 offset = new Vector2(-20, 0);
 			Position = Owner.Position;
-			Angle = Owner.Angle + 3.1415927f;
+			Angle = Owner.Angle + MathHelper.Pi;
 			Matrix transformMatrix = Matrix.CreateRotationZ(Owner.Angle) * Matrix.CreateScale(Owner.Scale) *
 			                         Matrix.CreateTranslation(Position.X, Position.Y, 0);
 			Position = Vector2.Transform(offset, transformMatrix);
@@ -272,8 +272,7 @@ namespace GravityWars
 				if (trackData.hitAchieved) break;
 				testAcceleration *= .8f;
 			}
-			bestTrackData bestTrackData = new bestTrackData {Acceleration = testAcceleration, TrackData = trackData}; // if we don't break, just stick with minimum acceleration
-			return bestTrackData;
+			return new bestTrackData {Acceleration = testAcceleration, TrackData = trackData}; // if we don't break, just stick with minimum acceleration
 		}
 		private targetTrackData testTrackToTarget(Vector2 targetPosition, float testAcceleration)
 		{

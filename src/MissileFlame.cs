@@ -36,13 +36,12 @@ namespace GravityWars
         public MissileFlame(Missile missile)
         {
             Vector2 offset = new Vector2(2, 4.5f);
-            Vector2 m_position = missile.Position;
 
             Matrix mtrx =
                 Matrix.CreateTranslation(missile.Origin.X * -1, missile.Origin.Y * -1, 0.0f) *
                 Matrix.CreateRotationZ(missile.Angle) *
                 Matrix.CreateScale(missile.Scale) *
-                Matrix.CreateTranslation(m_position.X, m_position.Y, 0.0f);
+                Matrix.CreateTranslation(missile.Position.X, missile.Position.Y, 0.0f);
 
             //Transform the offset from the shipposition to match the ship's rotation and scale
             ScreenPos = Vector2.Transform(offset, mtrx);

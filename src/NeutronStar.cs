@@ -123,7 +123,7 @@ namespace GravityWars
                 // byte, which gives a faint yellow tint.
                 byte alpha = (byte)(prealpha * 255.0f);
                 Texture2D image = layers[i].image;
-                Color color = new Color((int)255, (int)255, (int)0, (int)alpha);
+                Color color = new Color(255, 255, 0, (int)alpha);
                 float angle = layers[i].angle;
 
                 spriteBatch.Draw(image, this.Position, null, color, angle, new Vector2(layers[i].image.Width / 2, layers[i].image.Height / 2), Scale, SpriteEffects.None, 1);

@@ -18,8 +18,8 @@ namespace GravityWars
             
             Vector2 vectorFromCenter = Position - GravityWarsGame.ScreenCenter;
             float angleFromCenter = Helpers.VectorToAngle(vectorFromCenter);
-            float spinAngle = angleFromCenter + MathHelper.PiOver2 + MathHelper.ToRadians(GravityWarsGame.r.Next(20) - 10);
-            Momentum = MaxMomentum*Helpers.AngleToVector(spinAngle);
+            float momentumAngle = angleFromCenter + MathHelper.PiOver2 + MathHelper.ToRadians(GravityWarsGame.r.Next(20) - 10);
+            Momentum = MaxMomentum*Helpers.AngleToVector(momentumAngle);
 		}
 
         public override Texture2D Image

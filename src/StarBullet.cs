@@ -60,23 +60,23 @@ namespace GravityWars
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            // Both values are clamped at zero below. The cross arms (scared) shrink from 0.625 at
-            // full power to nothing at 0.75. The glow alpha (trans) falls from 150 at full power
+            // Both values are clamped at zero below. The cross arms (trailImageScale) shrink from 0.625 at
+            // full power to nothing at 0.75. The glow alpha falls from 150 at full power
             // to 0 at half power; for example, 0.6 gives 30.
-            float scared = (PowerLeft - 0.75f) * 2.5f;
-            float trans = (PowerLeft - 0.5f) * 300f;
-            if (trans < 0)
-                trans = 0;
-            if (scared < 0)
-                scared = 0;
+            float trailImageScale = (PowerLeft - 0.75f) * 2.5f;
+            float alpha = (PowerLeft - 0.5f) * 300f;
+            if (alpha < 0)
+                alpha = 0;
+            if (trailImageScale < 0)
+                trailImageScale = 0;
 
-            spriteBatch.Draw(Image, Position, null, new Color(_color.R, _color.G, _color.B, (byte)trans), 0f, new Vector2(Image.Width / 2f, Image.Height / 2f), Scale, SpriteEffects.None, 1);
+            spriteBatch.Draw(Image, Position, null, new Color(_color.R, _color.G, _color.B, (byte)alpha), 0f, new Vector2(Image.Width / 2f, Image.Height / 2f), Scale, SpriteEffects.None, 1);
             // Four trail sprites, each turned a further quarter turn around Position, form a cross
             // that vanishes as power drops.
-            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, 0f, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(scared, .5f), SpriteEffects.None, 1);
-            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, MathHelper.PiOver2, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(scared, .5f), SpriteEffects.None, 1);
-            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, MathHelper.Pi, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(scared, .5f), SpriteEffects.None, 1);
-            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, -MathHelper.PiOver2, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(scared, .5f), SpriteEffects.None, 1);
+            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, 0f, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(trailImageScale, .5f), SpriteEffects.None, 1);
+            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, MathHelper.PiOver2, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(trailImageScale, .5f), SpriteEffects.None, 1);
+            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, MathHelper.Pi, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(trailImageScale, .5f), SpriteEffects.None, 1);
+            spriteBatch.Draw(GravityWarsGame.bulletTrailTexture, Position, null, _color, -MathHelper.PiOver2, new Vector2(0, GravityWarsGame.bulletTrailTexture.Height / 2f), new Vector2(trailImageScale, .5f), SpriteEffects.None, 1);
             // The main sprite is drawn last, on top, with the bullet's own angle and origin.
             spriteBatch.Draw(Image, Position, null, _color, Angle, Origin, Scale, SpriteEffects.None, 1);
         }
