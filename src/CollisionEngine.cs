@@ -200,7 +200,7 @@ namespace GravityWars
         {
             int res = 32;
             int dist = 6;
-            float interval = 6.2831855f/res;
+            float interval = MathHelper.TwoPi/res;
             Vector2 gradient = new Vector2(0, 0);
             float angle = 0;
             int openPoints = 0;
@@ -210,8 +210,7 @@ namespace GravityWars
                 if (IsPointClear(obj.ImageArray, obj.Transform, v, obj.AlphaThreshold))
                 {
                     openPoints++;
-                    Vector2 s = v - collisionPoint;
-                    gradient += s;
+                    gradient += v - collisionPoint;
                 }
                 angle += interval;
             }
@@ -326,12 +325,11 @@ namespace GravityWars
                     continue;
                 if (tex2[x2, y2].A > alphaThreshold)
                 {
-                    Vector2 wPoint = Vector2.Transform(maskPoint, mat1);
-                    return wPoint; //returning world space points.
+                    return Vector2.Transform(maskPoint, mat1); //returning world space points.
                 }
             }
 
-            return new Vector2(-1, -1);
+            return GravityWarsGame.InvalidVector2;
         }
 
         /// <summary>
@@ -372,8 +370,7 @@ namespace GravityWars
                                 // If the pixel is a solid (ie not transparent) pixel:
                                 if (tex2[x2, y2].A > alphaThreshold2)
                                 {
-                                    Vector2 wPoint = Vector2.Transform(pos1, mat1);
-                                    return wPoint; //now returning world space points.
+                                    return Vector2.Transform(pos1, mat1); //now returning world space points.
                                 }
                             }
                         }
@@ -381,7 +378,7 @@ namespace GravityWars
                 }
             }
 
-            return new Vector2(-1, -1);
+            return GravityWarsGame.InvalidVector2;
         }
         
         public static BeamCollision DetectBeamCollision(Vector2 position, IEnumerable<SpaceObject> objs, IEnumerable<Shield> shields)
@@ -584,7 +581,7 @@ namespace GravityWars
             public SpaceObject obj2; //the object that was involved in the indirect deflection (calculating obj1's change)
             public float SpinChange;
             public Vector2 LinearDeflection;
-            public float ReflectedSpinChange; //The change obj 2 caused toSpaceObject 
+            public float ReflectedSpinChange; //The change obj1 caused to obj2
             public Vector2 ReflectedLinearDeflection;
             public float ReflectedMomentumLength;
         }
@@ -627,13 +624,13 @@ namespace GravityWars
             else
             {
                 //transferred deflections
-                Vector2 readyForObj2 = primaryDeflection.totalObjectMomentum;
+                Vector2 primaryMomentum = primaryDeflection.totalObjectMomentum;
                 //calculate obj1's new path as the object which experienced an indirect deflection.
                 Vector2 s1Tangent = secondaryDeflection.collisionObject1.Center - secondaryDeflection.collisionPoint;               
 
                 Vector2 s1Rotated = Helpers.RotateVector(s1Tangent, (float)Math.PI / 2);
-                float magnitude0 = Math.Abs(Helpers.LengthAlong(readyForObj2, s1Rotated));
-                float p1 = Math.Abs(Helpers.LengthAlong(readyForObj2, secondaryDeflection.collisionPoint - secondaryDeflection.collisionObject1.Center)); 
+                float magnitude0 = Math.Abs(Helpers.LengthAlong(primaryMomentum, s1Rotated));
+                float p1 = Math.Abs(Helpers.LengthAlong(primaryMomentum, secondaryDeflection.collisionPoint - secondaryDeflection.collisionObject1.Center)); 
                 float ratio1 = magnitude0 / (magnitude0 + p1);
                 float I1 = Helpers.RotationInertia(secondaryDeflection.collisionObject1.MomentOfInertia, Vector2.Distance(secondaryDeflection.collisionPoint, secondaryDeflection.collisionObject1.Center));
                 float resistance = (1 - ratio1) * secondaryDeflection.collisionObject1.Mass + ratio1 * I1;
@@ -657,15 +654,15 @@ namespace GravityWars
 
             //Continue as usual deflecting obj2.
             
-            float torquer = Helpers.LengthAlong(obj1Deflection, primaryRotated) * (primaryDeflection.collisionObject1.Mass / primaryInertia);
-            float angler = (float)Math.Atan((torquer / primaryTangent.Length()));
-            Vector2 projectedChanger = Helpers.VectorProject(primaryTangent, obj1Deflection);
+            float reflectedTorque = Helpers.LengthAlong(obj1Deflection, primaryRotated) * (primaryDeflection.collisionObject1.Mass / primaryInertia);
+            float reflectedSpinChange = (float)Math.Atan((reflectedTorque / primaryTangent.Length()));
+            Vector2 reflectedLinearDeflection = Helpers.VectorProject(primaryTangent, obj1Deflection);
 
 
 
             output.obj2 = primaryDeflection.collisionObject1;
-            output.ReflectedLinearDeflection = projectedChanger;
-            output.ReflectedSpinChange = angler;
+            output.ReflectedLinearDeflection = reflectedLinearDeflection;
+            output.ReflectedSpinChange = reflectedSpinChange;
             output.ReflectedMomentumLength = obj1Deflection.Length();
             return output;
         }

@@ -78,10 +78,10 @@ namespace GravityWars
         public static Vector2 GetAngularMomentum(Vector2 surfacePoint, Vector2 objectCenter,float spin)
         {
             Vector2 vectorBetween = objectCenter - surfacePoint;
-            float questDist = vectorBetween.Length();
+            float distance = vectorBetween.Length();
             
             //get orthogonal with the two sine rule
-            float orthoDist = questDist * (float)Math.Sin(spin);
+            float orthoDist = distance * (float)Math.Sin(spin);
             Vector2 momentum = (Vector2.Normalize(RotateVector(vectorBetween,-MathHelper.PiOver2))) * orthoDist;
             return momentum;
         }
@@ -93,8 +93,7 @@ namespace GravityWars
         /// <returns>random angle around a circle</returns>
         public static float GetRandomAngle()
         {
-            ThreadSafeRandom tsr = GravityWarsGame.r;
-            return MathHelper.ToRadians((float)tsr.Next(360));
+            return MathHelper.ToRadians((float)GravityWarsGame.r.Next(360));
         }
         /// <summary>
         /// averages any number of vectors into a single vector
@@ -103,12 +102,12 @@ namespace GravityWars
         /// <returns>the average vector</returns>
         public static Vector2 VectorAverage(List<Vector2> vectors)
         {
-            Vector2 averall = Vector2.Zero;
+            Vector2 sum = Vector2.Zero;
             for (int i = 0; i < vectors.Count; i++)
             {
-                averall += vectors[i];
+                sum += vectors[i];
             }
-            return averall / vectors.Count;
+            return sum / vectors.Count;
         }
         /// <summary>
         /// make up a random unit vector pointing in a random direciton
@@ -120,8 +119,7 @@ namespace GravityWars
         }
         public static float GetRandomScale()
         {
-            ThreadSafeRandom tsr = GravityWarsGame.r;
-            return (float)tsr.Next(1000) / 1000f;
+            return (float)GravityWarsGame.r.Next(1000) / 1000f;
         }
         /// <summary>
         /// make a random scale from 0 to ceiling
@@ -172,13 +170,13 @@ namespace GravityWars
         /// comes to a maximum at the center.</param>
         public static Vector2 GravitationMomentum(List<Floater> floaters, Vector2 position, bool scaleGravityInRadius)
         {
-            Vector2 spoo = Vector2.Zero;
+            Vector2 totalGravity = Vector2.Zero;
             for (int i = 0; i < floaters.Count; i++)
             {
                 if (floaters[i].ExertsGravity)
                 {
                     Vector2 relativePosition = floaters[i].Position - position;
-                    float temp = floaters[i].Gravity / (relativePosition.LengthSquared() + .0001f);
+                    float pullStrength = floaters[i].Gravity / (relativePosition.LengthSquared() + .0001f);
                     float scaleGrav = 1.0f;
                     if (scaleGravityInRadius)
                     {
@@ -188,11 +186,10 @@ namespace GravityWars
                             scaleGrav = planetDist / floaters[i].ImageRadius;
                         }
                     }
-                    Vector2 temp2 = relativePosition * temp * scaleGrav;
-                    spoo += temp2;
+                    totalGravity += relativePosition * pullStrength * scaleGrav;
                 }
             }
-            return spoo;
+            return totalGravity;
         }
 
         /// <summary>
@@ -237,14 +234,13 @@ namespace GravityWars
             float RandY = GravityWarsGame.ScreenCenter.Y + GravityWarsGame.r.Next
                 ((int)(GravityWarsGame.NativeScreenSize.Y * centerProportion)) 
                 - (GravityWarsGame.maxY * (centerProportion / 2f));
-            Vector2 RetVal = new Vector2(RandX, RandY);
-            return RetVal;
+            return new Vector2(RandX, RandY);
         }
 
         public static Vector2 GetRandomPositionAwayFromShips(List<SpaceShip> ships, float minDistance, float objectRadius)
         {
             Vector2 randLocation;
-            bool IsGood;
+            bool tooClose;
             int runCount = 0;
             do
             {
@@ -257,7 +253,7 @@ namespace GravityWars
                     }
                     return GetRandomPositionOffscreen(objectRadius, 1);
                 }
-                IsGood = false;
+                tooClose = false;
                 randLocation.X = GravityWarsGame.r.Next((int)(
                     GravityWarsGame.NativeScreenSize.X - 2 * objectRadius)) + objectRadius;
                 randLocation.Y = GravityWarsGame.r.Next((int)(
@@ -266,11 +262,11 @@ namespace GravityWars
                 {
                     if (Vector2.Distance(randLocation, ship.Position) < minDistance)
                     {
-                        IsGood = true;
+                        tooClose = true;
                     }
                 }
             }
-            while (IsGood); // keep tryin until no collisions
+            while (tooClose); // keep tryin until no collisions
             return randLocation;
         }
 
@@ -279,10 +275,9 @@ namespace GravityWars
         {
             if (Source == Vector2.Zero || Target == Vector2.Zero)
                 return Vector2.Zero;
-            float test;
-            Vector2.Dot(ref Source, ref Target, out test);
-            Vector2 pro = (test / Target.LengthSquared()) * Target;
-            return pro;
+            float dot;
+            Vector2.Dot(ref Source, ref Target, out dot);
+            return (dot / Target.LengthSquared()) * Target;
         }
 
         

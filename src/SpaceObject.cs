@@ -27,11 +27,11 @@ namespace GravityWars
     {
         #region Fields and Properties
         /// <summary>
-        /// Writes go through the lock on ab in the Expired setter; Disintegrate relies on this flag
+        /// Writes go through the lock on _expiredLock in the Expired setter; Disintegrate relies on this flag
         /// so an object breaks apart only once.
         /// </summary>
         bool _expired = false;
-        protected object ab = new object();
+        protected object _expiredLock = new object();
 
         protected float _angle = 0;
         private Matrix _scaleMatrix;
@@ -141,7 +141,7 @@ namespace GravityWars
             get { return _expired; }
             set
             {
-                lock (ab)
+                lock (_expiredLock)
                 {
                     _expired = value;
                 }
@@ -376,20 +376,16 @@ namespace GravityWars
                 }
             }
 
-            Vector2 result;
-
             // Without a mask, both image arrays are compared, each with its own threshold. With a
             // mask, only this object's mask points are checked against the other image using the
             // given threshold.
             if (_collisionMask == null)
             {
-                result=CollisionEngine.TexturesCollide(ImageArray, Transform, obj.ImageArray, obj.Transform, _alphaThreshold, alphaThreshold);
-                return result;
+                return CollisionEngine.TexturesCollide(ImageArray, Transform, obj.ImageArray, obj.Transform, _alphaThreshold, alphaThreshold);
             }
             else
             {
-                result = CollisionEngine.TexturesCollide(_collisionMask, this.Transform, obj.ImageArray, obj.Transform, alphaThreshold);
-                return result;
+                return CollisionEngine.TexturesCollide(_collisionMask, this.Transform, obj.ImageArray, obj.Transform, alphaThreshold);
             }
         }
 
@@ -509,21 +505,21 @@ namespace GravityWars
                 // MaxDisintegrationParticles. For example, 10000 pixels with a maximum of 400
                 // gives sqrt(25) = 5. The size is never below 2 and is one larger when gameIsSlow
                 // is set.
-                int scale = (int)(Math.Sqrt((double)this.PixelCount / (double)GravityWarsGame.ThisGame.MaxDisintegrationParticles));
-                if (scale < 2) scale = 2;                
-                if (GravityWarsGame.gameIsSlow) scale++;
+                int pieceSize = (int)(Math.Sqrt((double)this.PixelCount / (double)GravityWarsGame.ThisGame.MaxDisintegrationParticles));
+                if (pieceSize < 2) pieceSize = 2;                
+                if (GravityWarsGame.gameIsSlow) pieceSize++;
                 
                 // A valid collision point chooses the explosive effect, which pushes particles
                 // away from that point with the given power and attenuation. Otherwise the plain
                 // effect is used.
                 if (collisionPoint != GravityWarsGame.InvalidVector2)
                 {
-                    ExplosiveDisintegration expD = new ExplosiveDisintegration(this, GravityWarsGame.ThisGame.DisintegrationLifeTime, true, scale, 1f, collisionPoint, disintegrationPower, explosionForceAttenuation);
+                    ExplosiveDisintegration expD = new ExplosiveDisintegration(this, GravityWarsGame.ThisGame.DisintegrationLifeTime, true, pieceSize, 1f, collisionPoint, disintegrationPower, explosionForceAttenuation);
                     Disintegration.AddToGameList(expD);
                 }
                 else
                 {
-                    Disintegration d = new Disintegration(this, 0, GravityWarsGame.ThisGame.DisintegrationLifeTime, true, null, null, scale, false, 1f);
+                    Disintegration d = new Disintegration(this, 0, GravityWarsGame.ThisGame.DisintegrationLifeTime, true, null, null, pieceSize, false, 1f);
                     Disintegration.AddToGameList(d);
                 }
                 // Set after the effect is queued. This makes any later call skip the whole block,

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using M = System.Math;
 
 namespace GravityWars.PCInput
 {
@@ -59,8 +58,8 @@ namespace GravityWars.PCInput
 			byte[] buttons = state.GetButtons();
 
 			Buttons buttonState = (Buttons)0;
-			int stateCount = M.Min(caps.NumberButtons, 12);
-			for (int i = 0; i < stateCount; i++)
+			int buttonCount = Math.Min(caps.NumberButtons, 12);
+			for (int i = 0; i < buttonCount; i++)
 			{
 				if (buttons[i] != 0)
 					buttonState |= (Buttons)(1 << ButtonMappings[i]);
@@ -69,7 +68,7 @@ namespace GravityWars.PCInput
 			GamePadThumbSticks sticks = new GamePadThumbSticks(
 				caps.NumberAxes <= 0 ? Vector2.Zero : new Vector2((state.X - center) / center, -(state.Y - center) / center),
 				caps.NumberAxes <= 2 ? Vector2.Zero : new Vector2((state.Z - center) / center, -(state.Rz - center) / center));
-			GamePadTriggers triggers = new GamePadTriggers((0 < ((int)buttonState & 0x800000)) ? 1.0f : 0, (0 < ((int)buttonState & 0x400000)) ? 1.0f : 0);
+			GamePadTriggers triggers = new GamePadTriggers((0 < ((int)buttonState & (int)Buttons.LeftTrigger)) ? 1.0f : 0, (0 < ((int)buttonState & (int)Buttons.RightTrigger)) ? 1.0f : 0);
 			GamePadButtons ButtonCollection = new GamePadButtons(buttonState);
 
 			GamePadDPad dPad;
@@ -81,9 +80,7 @@ namespace GravityWars.PCInput
 			else
 				dPad = new GamePadDPad();
 
-			GamePadState gs = new GamePadState(sticks, triggers, ButtonCollection, dPad);
-
-			return gs;
+			return new GamePadState(sticks, triggers, ButtonCollection, dPad);
 		}
 	}
 }
